@@ -68,7 +68,7 @@ namespace Syteto.SqlScriptor.DataModel
 			{
 				if (!string.IsNullOrEmpty(line))
 				{
-					string lineToProcess = line.Replace('(', ' ').Replace(')', ' ').Replace('.', ' ');
+					string lineToProcess = line.Replace('(', ' ').Replace(')', ' ');
 					string[] strArray = lineToProcess.ToLowerInvariant().Trim().Split(new char[] { ' ' });
 					for (int i = 0; i < strArray.Length; i++)
 					{

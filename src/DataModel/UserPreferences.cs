@@ -42,6 +42,7 @@ namespace Syteto.SqlScriptor.DataModel
         public UserPreferences()
         {
             fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Syteto\\SqlScriptor.usr");
+            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
             DBModule = new ListWithSelection();
             DBServer = new ListWithSelection();
             DBName = new ListWithSelection();

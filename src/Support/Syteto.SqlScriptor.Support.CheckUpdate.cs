@@ -6,7 +6,7 @@ using System.Threading;
 namespace Syteto.SqlScriptor.Support
 {
     class CheckUpdate {
-        private const string RequestURL = "http://vendor.example/WSupport/CheckUpdate.rq";
+        public static string RequestURL = "http://vendor.example/WSupport/CheckUpdate.rq";
 
         private static readonly object locker = new object();
         private const int ProductID = 1;
