@@ -59,6 +59,7 @@ namespace Syteto.SqlScriptor.DataModel
 					}
 
 					if ((!inCStyleComment)
+						&& (!inQuatation)
 						&& (!string.IsNullOrEmpty(trimmed))
 						&& (string.Equals("GO", trimmed, StringComparison.InvariantCultureIgnoreCase)))
 					{
