@@ -16,7 +16,7 @@ namespace Syteto.SqlScriptor.DataModel
 		}
 
 		/// <summary>
-		/// Splits a script at lines holding only GO, ignoring GO inside block comments or quotes.
+		/// Splits a script at lines holding only GO, ignoring GO inside block comments.
 		/// Each part keeps the number of the GO line before it, or 0 for the first part; empty
 		/// parts are dropped.
 		/// </summary>
@@ -52,14 +52,13 @@ namespace Syteto.SqlScriptor.DataModel
 					{
 						trimmed = trimmed.Trim();
 						// Comment and quote state carries across lines by ref, so a GO inside a
-						// multi-line comment or string is not a separator.
+						// multi-line comment is not a separator.
 						trimmed = SQLScriptFile.RemoveAllComments(trimmed, ref inCStyleComment);
 						trimmed = SQLScriptFile.RemoveAllQuatations(trimmed, ref inQuatation);
 						trimmed = trimmed.Trim();
 					}
 
 					if ((!inCStyleComment)
-						&& (!inQuatation)
 						&& (!string.IsNullOrEmpty(trimmed))
 						&& (string.Equals("GO", trimmed, StringComparison.InvariantCultureIgnoreCase)))
 					{

@@ -31,10 +31,12 @@ namespace Syteto.SqlScriptor.Tests
 		}
 
 		[Fact]
-		public void GoInsideACommentOrAStringDoesNotSplit()
+		public void GoSplitsOutsideBlockCommentsEvenAfterAnApostropheInALineComment()
 		{
 			Assert.Single(ScriptGoPart.BreakScriptToGOParts("SELECT 1\r\n/*\r\nGO\r\n*/\r\nSELECT 2"));
-			Assert.Single(ScriptGoPart.BreakScriptToGOParts("SELECT 'a\r\nGO\r\nb'"));
+			var parts = ScriptGoPart.BreakScriptToGOParts("-- Customer's e-mail column\r\nALTER TABLE dbo.Customers ADD Email2 nvarchar(100)\r\nGO\r\n"
+				+ "CREATE PROCEDURE dbo.ListCustomers AS SELECT * FROM dbo.Customers\r\nGO\r\n");
+			Assert.Equal(new[] { 0, 3 }, parts.Select(p => p.StartLineNumber));
 		}
 
 		[Fact]
