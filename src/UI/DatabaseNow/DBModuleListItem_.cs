@@ -111,8 +111,8 @@ namespace Syteto.SqlScriptor.UI.DatabaseNow
                 DBModuleUpdateItem_ viewItem;
                 foreach (DBModuleVersion moduleUpdate in moduleUpdates)
                 {
-                    // Only the keywords are lowered, so matching is case-insensitive only when
-                    // SearchText is already lower case.
+                    // SearchFor lowers SearchText and the keywords are lowered here, so matching
+                    // ignores case.
                     if (string.IsNullOrEmpty(this.SearchText) || (moduleUpdate.Keywords != null && moduleUpdate.Keywords.ToLowerInvariant().IndexOf(this.SearchText) >= 0))
                     {
                         // The index is the filtered position, so row shading stays alternating

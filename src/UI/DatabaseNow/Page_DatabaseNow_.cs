@@ -37,7 +37,7 @@ namespace Syteto.SqlScriptor.UI.DatabaseNow
 
 		public void SearchFor(string text)
 		{
-			searchText = text;
+			searchText = text?.ToLowerInvariant();
 			items = null;
 			NotifyPropertyChange("ModulesList");
 		}
