@@ -51,14 +51,24 @@ namespace Syteto.SqlScriptor
         }
 
         /// <summary>
-        /// Replaces DbConnection without closing the previous connection; Open throws on failure,
-        /// and then DbConnection is left unchanged.
+        /// Replaces DbConnection and disposes the previous connection; Open throws on failure,
+        /// and then the new connection is disposed and DbConnection is left unchanged.
         /// </summary>
         public static SqlConnection ConnectToDatabase(String connectionString)
         {
             SqlConnection cnn = new SqlConnection(connectionString);
-            if (cnn != null)
-                cnn.Open();
+            try
+            {
+                if (cnn != null)
+                    cnn.Open();
+            }
+            catch
+            {
+                cnn.Dispose();
+                throw;
+            }
+            if (DbConnection != null)
+                DbConnection.Dispose();
             DbConnection = cnn;
             return cnn;
         }

@@ -111,7 +111,9 @@ namespace Syteto.SqlScriptor.DataModel
 				}
 				catch (Exception ex)
 				{
-					txn.Rollback();
+					// A transaction that the server has already ended has no connection left to roll back.
+					if (txn.Connection != null)
+						txn.Rollback();
 					// The message reports the start line and SQL of the part that was running.
 					throw new Exception(string.Format("Failed to executed SQL query, Error:{2}!\nLine:{0}, SQL: {1}", last.StartLineNumber, last.StrSQL, ex.Message), ex);
 				}

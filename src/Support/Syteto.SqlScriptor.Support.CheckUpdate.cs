@@ -1,5 +1,6 @@
 using Syteto.SqlScriptor.Support.Comm;
 using System;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 
@@ -31,7 +32,7 @@ namespace Syteto.SqlScriptor.Support
             string installKey = License.InstallationKey;
             string licenseKey = License.LicenseKey;
             string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            string postParam = string.Format("productID={0}&version={1}&installationKey={2}&licenceKeyHash={3}", ProductID, version, installKey, licenseKey);
+            string postParam = string.Format("productID={0}&version={1}&installationKey={2}&licenceKeyHash={3}", ProductID, version, WebUtility.UrlEncode(installKey), WebUtility.UrlEncode(licenseKey));
             HTTP.POST(RequestURL, postParam, null, CheckResponseReceived, CheckErrorReceived);
         }
 

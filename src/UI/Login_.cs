@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Reflection;
 using System.Windows;
 using Syteto.SqlScriptor.Support;
@@ -75,13 +76,15 @@ namespace Syteto.SqlScriptor.UI
 		{
 			get
 			{
-				// With SQL authentication, login and password are put into the string as they are.
-				string Str = string.Format("Data Source={0};Initial Catalog={1};{2};Connection Timeout=6000", 
-					dbServer, 
-					dbName,
-					isWindowsAuthentication ? "Integrated Security=True;Trusted_Connection=True;" : string.Format("User Id={0};Password={1};", dbLogin, dbPassword));
+				// The builder quotes each value, so a separator typed into a field stays in that field.
+				SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder { DataSource = dbServer, InitialCatalog = dbName, IntegratedSecurity = isWindowsAuthentication, ConnectTimeout = 6000 };
+				if (!isWindowsAuthentication)
+				{
+					builder.UserID = dbLogin ?? string.Empty;
+					builder.Password = dbPassword ?? string.Empty;
+				}
 
-				return Str;
+				return builder.ConnectionString;
 			}
 		}
 

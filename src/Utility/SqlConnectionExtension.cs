@@ -80,10 +80,10 @@ namespace Syteto.SqlScriptor.Utility
 
 		public static void ExecuteUpdate(this SqlConnection conn, SqlTransaction txn, string sql)
 		{
-			SqlCommand cmd = (txn != null)
+			using (SqlCommand cmd = (txn != null)
 				? new SqlCommand(sql, conn, txn) { CommandTimeout = 0}
-				: new SqlCommand(sql, conn) { CommandTimeout = 0};
-			cmd.ExecuteNonQuery();
+				: new SqlCommand(sql, conn) { CommandTimeout = 0})
+				cmd.ExecuteNonQuery();
 		}
 
 		//

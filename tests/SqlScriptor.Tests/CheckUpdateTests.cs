@@ -13,16 +13,23 @@ namespace Syteto.SqlScriptor.Tests
 {
 	public class CheckUpdateTests
 	{
-		[Fact]
-		public async Task NewerVersionFromTheServerIsAnnounced()
+		private static HttpListener Listen(out string url)
 		{
 			var port = new TcpListener(IPAddress.Loopback, 0);
 			port.Start();
-			string url = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)port.LocalEndpoint).Port);
+			url = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)port.LocalEndpoint).Port);
 			port.Stop();
 			var listener = new HttpListener();
 			listener.Prefixes.Add(url);
 			listener.Start();
+			return listener;
+		}
+
+		[Fact]
+		public async Task NewerVersionFromTheServerIsAnnounced()
+		{
+			string url;
+			HttpListener listener = Listen(out url);
 			try
 			{
 				var completed = new ManualResetEventSlim();
@@ -42,6 +49,25 @@ namespace Syteto.SqlScriptor.Tests
 				Assert.True(completed.Wait(TimeSpan.FromSeconds(20)));
 				Assert.True(CheckUpdate.IsNewerVersionAvaliable);
 				Assert.Equal("99.0.0.0", CheckUpdate.NewerVersion);
+			}
+			finally
+			{
+				listener.Close();
+			}
+		}
+
+		[Fact]
+		public async Task PostSendsNonAsciiTextWhole()
+		{
+			string url;
+			HttpListener listener = Listen(out url);
+			try
+			{
+				var failed = new TaskCompletionSource<HTTPFailure>();
+				HTTP.POST(url, "name=Zo\u00eb", null, null, failure => failed.TrySetResult(failure));
+				var request = listener.GetContextAsync();
+				Assert.Same(request, await Task.WhenAny(request, failed.Task, Task.Delay(TimeSpan.FromSeconds(20))));
+				Assert.Equal("name=Zo\u00eb", new StreamReader((await request).Request.InputStream, Encoding.UTF8).ReadToEnd());
 			}
 			finally
 			{

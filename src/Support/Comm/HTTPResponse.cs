@@ -35,8 +35,8 @@ namespace Syteto.SqlScriptor.Support.Comm
 				Stream streamResponse = this.baseResponse.GetResponseStream();
 				if (streamResponse != null)
 				{
-					StreamReader streamRead = new StreamReader(streamResponse);
-					this.responseText = streamRead.ReadToEnd();
+					using (StreamReader streamRead = new StreamReader(streamResponse))
+						this.responseText = streamRead.ReadToEnd();
 				}
 			}
 		}

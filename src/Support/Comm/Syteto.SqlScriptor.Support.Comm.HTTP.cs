@@ -76,7 +76,7 @@ namespace Syteto.SqlScriptor.Support.Comm
                     httpWebRequest.ProtocolVersion = HttpVersion.Version10;
                     httpWebRequest.Method = "POST";
                     httpWebRequest.ContentType = "application/x-www-form-urlencoded";
-                    httpWebRequest.ContentLength = post.Length;
+                    httpWebRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(post);
                     if (!string.IsNullOrEmpty(sessionId))
                     {
                         httpWebRequest.Headers["Cookie"] = string.Format("JSESSIONID={0}", sessionId);
@@ -139,7 +139,7 @@ namespace Syteto.SqlScriptor.Support.Comm
             }
             isInitialized = true;
             ServicePointManager.Expect100Continue = true;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
         }
     }
 }

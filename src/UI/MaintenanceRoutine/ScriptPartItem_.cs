@@ -59,7 +59,7 @@ namespace Syteto.SqlScriptor.UI.MaintenanceRoutine
 				if (!string.Equals(sql, value))
 				{
 					sql = value;
-					NotifyPropertyChange("SQLText");
+					NotifyPropertyChange("SQLText,HeaderText");
 				}
 			} 
 		}
