@@ -37,19 +37,14 @@ namespace Syteto.SqlScriptor.Support
         }
 
         private static void CheckResponseReceived(HTTPResponse response) {
-            Syteto.SqlScriptor.Support.Comm.JSONObject jsonObject = new Syteto.SqlScriptor.Support.Comm.JSONObject(response.ResponseText);
+            JSONObject jsonObject = new JSONObject(response.ResponseText);
             var lastVersionNode = jsonObject["LatestVersion"];
             if (lastVersionNode != null) {
                 var version = lastVersionNode["Version"].Str;
                 if (version != null) {
                     string appVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                     NewerVersion = version;
-                    bool isNewerVersion = IsVersionNever(version, appVersion);
-                    if (isNewerVersion) {
-                        IsNewerVersionAvaliable = true;
-                    } else {
-                        IsNewerVersionAvaliable = false;
-                    }
+                    IsNewerVersionAvaliable = IsVersionNewer(version, appVersion);
                     if (OnCheckCompleted != null) {
                         OnCheckCompleted(null, null);
                     }
@@ -60,7 +55,7 @@ namespace Syteto.SqlScriptor.Support
         private static void CheckErrorReceived(HTTPFailure failure) {
         }
 
-        public static bool IsVersionNever(string a, string b) {
+        public static bool IsVersionNewer(string a, string b) {
             if ((string.IsNullOrEmpty(a) || string.IsNullOrEmpty(b))) {
                 return false;
             }

@@ -78,11 +78,11 @@ namespace Syteto.SqlScriptor.Tests
 		[Fact]
 		public void VersionsCompareByNumberPerPart()
 		{
-			Assert.True(CheckUpdate.IsVersionNever("1.10", "1.9"));
-			Assert.False(CheckUpdate.IsVersionNever("1.9", "1.10"));
-			Assert.False(CheckUpdate.IsVersionNever("1.2.0", "1.2.0"));
-			Assert.False(CheckUpdate.IsVersionNever("1.2", "1.2.1"));
-			Assert.True(CheckUpdate.IsVersionNever("1.3", "1.2.9"));
+			Assert.True(CheckUpdate.IsVersionNewer("1.10", "1.9"));
+			Assert.False(CheckUpdate.IsVersionNewer("1.9", "1.10"));
+			Assert.False(CheckUpdate.IsVersionNewer("1.2.0", "1.2.0"));
+			Assert.False(CheckUpdate.IsVersionNewer("1.2", "1.2.1"));
+			Assert.True(CheckUpdate.IsVersionNewer("1.3", "1.2.9"));
 		}
 
 		[Fact]
