@@ -68,11 +68,10 @@ namespace Syteto.SqlScriptor.UI.MaintenanceRoutine
             }
             displayedItems = new List<MaintenanceScriptItem_>();
             historyItems = new List<MaintenanceScriptItem_>();
-            bool flag = true;
-            int num = 0;
+            bool isInHistory = true;
             foreach (DBModuleVersion item in list)
             {
-                if (string.IsNullOrEmpty(searchText) && flag && (item.ExecutedDateTime.HasValue && item.ScriptFile != null && string.Equals(item.ScriptFileHash, item.ScriptFile.FileHash)))
+                if (string.IsNullOrEmpty(searchText) && isInHistory && (item.ExecutedDateTime.HasValue && item.ScriptFile != null && string.Equals(item.ScriptFileHash, item.ScriptFile.FileHash)))
                 {
                     MaintenanceScriptItem_ newHistoryItem = new MaintenanceScriptItem_(historyItems.Count, item);
                     historyItems.Add(newHistoryItem);
@@ -80,10 +79,10 @@ namespace Syteto.SqlScriptor.UI.MaintenanceRoutine
                 }
                 else
                 {
-                    flag = false;
+                    isInHistory = false;
                     if (string.IsNullOrEmpty(searchText) || (!string.IsNullOrEmpty(item.Keywords) && item.Keywords.ToLowerInvariant().IndexOf(searchText) >= 0))
                     {
-                        MaintenanceScriptItem_ newDisplayedItem = new MaintenanceScriptItem_(num++, item);
+                        MaintenanceScriptItem_ newDisplayedItem = new MaintenanceScriptItem_(displayedItems.Count, item);
                         displayedItems.Add(newDisplayedItem);
                         newDisplayedItem.OnSelectedActionChanged += ItemActionSelectionChanged;
                     }
@@ -218,13 +217,13 @@ namespace Syteto.SqlScriptor.UI.MaintenanceRoutine
                 MaintenanceScriptItem_ changedItem = sender as MaintenanceScriptItem_;
                 if (changedItem != null)
                 {
-                    bool flag = true;
+                    bool isBeforeChangedItem = true;
                     foreach (MaintenanceScriptItem_ displayedItem in displayedItems)
                     {
-                        bool flag2 = false;
-                        if (flag)
+                        bool isChainEnd = false;
+                        if (isBeforeChangedItem)
                         {
-                            flag = (displayedItem != changedItem);
+                            isBeforeChangedItem = (displayedItem != changedItem);
                         }
                         else
                         {
@@ -234,13 +233,13 @@ namespace Syteto.SqlScriptor.UI.MaintenanceRoutine
                                     if (displayedItem.SelectedAction.Type != ScriptExecutionActionType.DoNothing)
                                         displayedItem.SelectedAction = ScriptExecutionAction.SKIP;
                                     else
-                                        flag2 = true;
+                                        isChainEnd = true;
                                     break;
                                 case ScriptExecutionActionType.ExecuteScript:
                                     if (displayedItem.SelectedAction.Type == ScriptExecutionActionType.DoNothing)
                                         displayedItem.SelectedAction = ScriptExecutionAction.RUN;
                                     else
-                                        flag2 = true;
+                                        isChainEnd = true;
                                     break;
                                 case ScriptExecutionActionType.UpdateVersionRecord:
                                     if (displayedItem.SelectedAction.Type == ScriptExecutionActionType.DoNothing)
@@ -249,12 +248,12 @@ namespace Syteto.SqlScriptor.UI.MaintenanceRoutine
                                     }
                                     else
                                     {
-                                        flag2 = true;
+                                        isChainEnd = true;
                                     }
                                     break;
                             }
                         }
-                        if (flag2)
+                        if (isChainEnd)
                         {
                             break;
                         }
@@ -289,11 +288,11 @@ namespace Syteto.SqlScriptor.UI.MaintenanceRoutine
                     }
                 }
                 NotifyPropertyChange("ProgressMaximum,ProgressValue,ProgressVisibility");
-                foreach (MaintenanceScriptItem_ displayedItem2 in displayedItems)
+                foreach (MaintenanceScriptItem_ displayedItem in displayedItems)
                 {
-                    if (displayedItem2.ActionSelectionVisibility == Visibility.Visible && displayedItem2.SelectedAction.Type != ScriptExecutionActionType.DoNothing)
+                    if (displayedItem.ActionSelectionVisibility == Visibility.Visible && displayedItem.SelectedAction.Type != ScriptExecutionActionType.DoNothing)
                     {
-                        displayedItem2.Do();
+                        displayedItem.Do();
                         progressValue++;
                         NotifyPropertyChange("ProgressValue");
                     }
