@@ -123,11 +123,9 @@ namespace Syteto.SqlScriptor.UI
 			//
 			// Connect to DB
 			//
-			string DbConnectionString = SqlConnectionString;
-
 			try
 			{
-				App.ConnectToDatabase(DbConnectionString);
+				App.ConnectToDatabase(SqlConnectionString);
 			}
 			catch(Exception ex)
 			{

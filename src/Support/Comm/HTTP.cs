@@ -44,11 +44,11 @@ namespace Syteto.SqlScriptor.Support.Comm
                     HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                     httpResponse = new HTTPResponse(httpWebResponse);
                 }
-                catch (Exception failure2)
+                catch (Exception failure)
                 {
                     if (failureHandler != null)
                     {
-                        failureHandler(new HTTPFailure(failure2, "Http.Get failed to get the response"));
+                        failureHandler(new HTTPFailure(failure, "Http.Get failed to get the response"));
                     }
                     return;
                 }
@@ -102,11 +102,11 @@ namespace Syteto.SqlScriptor.Support.Comm
                         stream.Close();
                     }
                 }
-                catch (Exception failure2)
+                catch (Exception failure)
                 {
                     if (failureHandler != null)
                     {
-                        failureHandler(new HTTPFailure(failure2, "Http.Get failed to write POST content"));
+                        failureHandler(new HTTPFailure(failure, "Http.Get failed to write POST content"));
                     }
                     return;
                 }
@@ -116,11 +116,11 @@ namespace Syteto.SqlScriptor.Support.Comm
                     HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                     httpResponse = new HTTPResponse(httpWebResponse);
                 }
-                catch (Exception failure3)
+                catch (Exception failure)
                 {
                     if (failureHandler != null)
                     {
-                        failureHandler(new HTTPFailure(failure3, "Http.Get failed to get the response"));
+                        failureHandler(new HTTPFailure(failure, "Http.Get failed to get the response"));
                     }
                     return;
                 }
