@@ -25,7 +25,7 @@ namespace Syteto.SqlScriptor.UI
 
 		private void Window_Closed(object sender, EventArgs e)
 		{
-			if (Syteto.SqlScriptor.UI.DatabaseNow.DBModulesDetailedListWindow.Instance != null) { Syteto.SqlScriptor.UI.DatabaseNow.DBModulesDetailedListWindow.Instance.Close(); }
+			if (DBModulesDetailedListWindow.Instance != null) { DBModulesDetailedListWindow.Instance.Close(); }
 			if (BuyLicenseOfferWindow.Instance != null) { BuyLicenseOfferWindow.Instance.Close(); }
 			// Closes the helper windows and ends the process with exit code 0, so no other open
 			// window keeps the application running.
@@ -53,7 +53,7 @@ namespace Syteto.SqlScriptor.UI
 			// The old page's completion handler is detached before disposal, so it cannot call
 			// back into ShowMainPage.
 			if (this.panPage.Child is IDisposable) { if (this.panPage.Child is MakingDatabaseStandardized) { ((MakingDatabaseStandardized)panPage.Child).OnIssueFixed -= DatabaseStandardized; }
-			else if (this.panPage.Child is UI.DatabaseModuleNow.UpdatingDBMDescriptor) { ((Syteto.SqlScriptor.UI.DatabaseModuleNow.UpdatingDBMDescriptor)panPage.Child).OnChangesSaved -= DatabaseModuleDetailsSaved; } (this.panPage.Child as IDisposable).Dispose(); }
+			else if (this.panPage.Child is UI.DatabaseModuleNow.UpdatingDBMDescriptor) { ((DatabaseModuleNow.UpdatingDBMDescriptor)panPage.Child).OnChangesSaved -= DatabaseModuleDetailsSaved; } (this.panPage.Child as IDisposable).Dispose(); }
 
 			var elem = Activator.CreateInstance(pageType) as UIElement;
 			this.panPage.Child = elem;
@@ -89,8 +89,8 @@ namespace Syteto.SqlScriptor.UI
 			// The edit view's handlers are detached before it is replaced by the read-only view.
 			if (this.panDescriptor.Child != null && this.panDescriptor.Child is DatabaseModuleNow.UpdatingDBMDescriptor)
 			{
-				((Syteto.SqlScriptor.UI.DatabaseModuleNow.UpdatingDBMDescriptor)this.panDescriptor.Child).OnChangesSaved -= DescriptorChangesSaved;
-				((Syteto.SqlScriptor.UI.DatabaseModuleNow.UpdatingDBMDescriptor)this.panDescriptor.Child).OnCanceled -= DescriptorChangesSaved;
+				((DatabaseModuleNow.UpdatingDBMDescriptor)this.panDescriptor.Child).OnChangesSaved -= DescriptorChangesSaved;
+				((DatabaseModuleNow.UpdatingDBMDescriptor)this.panDescriptor.Child).OnCanceled -= DescriptorChangesSaved;
 			}
 			var element = new DatabaseModuleNow.ViewingDBMDescriptor();
 			element.OnEditClick += this.EditDescriptorClick;
@@ -100,7 +100,7 @@ namespace Syteto.SqlScriptor.UI
 		{
 			if (App.DBModuleOnDisk == null) { return; }
 			if (this.panDescriptor.Child != null && this.panDescriptor.Child is DatabaseModuleNow.UpdatingDBMDescriptor) { return; }
-			if (this.panDescriptor.Child is DatabaseModuleNow.ViewingDBMDescriptor) { ((Syteto.SqlScriptor.UI.DatabaseModuleNow.ViewingDBMDescriptor)this.panDescriptor.Child).OnEditClick -= EditDescriptorClick; }
+			if (this.panDescriptor.Child is DatabaseModuleNow.ViewingDBMDescriptor) { ((DatabaseModuleNow.ViewingDBMDescriptor)this.panDescriptor.Child).OnEditClick -= EditDescriptorClick; }
 			var element = new DatabaseModuleNow.UpdatingDBMDescriptor();
 			element.OnChangesSaved += DescriptorChangesSaved;
 			// Cancel goes to the same handler as save, so both return to the read-only view.
@@ -129,7 +129,7 @@ namespace Syteto.SqlScriptor.UI
 
 		public void ApplyLicensingChanges()
 		{
-			var page = this.panPage.Child as Syteto.SqlScriptor.UI.MaintenanceRoutine.Page_MaintenanceRoutine;
+			var page = this.panPage.Child as MaintenanceRoutine.Page_MaintenanceRoutine;
 			// Only the maintenance page holds licence-dependent rows. Other pages are left as they
 			// are.
 			if (page != null) { page.DC.UpdateItemsLicensing(); }
